@@ -250,9 +250,9 @@ public class dronemanage : MonoBehaviour
             if (ig<-10)
                 ig=-10;
             float jg =  cmdz/20;
-            if (jg>1)
+            if (jg>10)
                 jg=10;
-            if (jg<-1)
+            if (jg<-10)
                 jg=-10;
 
             if (lasta>ig)

@@ -322,9 +322,9 @@ public class main : MonoBehaviour
 								DM.levelslider.value += up;
 								DM.turnslider.value += rotate;
 								if (left != 0)
-									DM.rorl(-left);
+									DM.MoveLeftRight(-left);
 								if (forward != 0)
-									DM.forb(forward);
+									DM.MoveForwardBack(forward);
 							}
 							break;
 						
