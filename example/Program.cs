@@ -138,5 +138,5 @@ public static class Program
 
 	static object convert(string s, Type t) => t.IsEnum ? Enum.Parse(t, s) : Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
 
-	static string show(object v) => v is IEnumerable e && v is not string ? "[" + string.Join(", ", e.Cast<object>().Select(show)) + "]" : Convert.ToString(v, CultureInfo.InvariantCulture) ?? "null";
+	static string show(object v) => v == null ? "null" : v is IEnumerable e && v is not string ? "[" + string.Join(", ", e.Cast<object>().Select(show)) + "]" : Convert.ToString(v, CultureInfo.InvariantCulture);
 }
