@@ -115,7 +115,7 @@ namespace UnityEngine
 	{
 		public float x, y;
 		public Vector2(float x, float y) { this.x = x; this.y = y; }
-		public override string ToString() => $"({x:0.00}, {y:0.00})";
+		public override string ToString() => $"({x:0.###}, {y:0.###})";
 	}
 
 	public struct Vector3
@@ -127,7 +127,7 @@ namespace UnityEngine
 		public static Vector3 operator *(Vector3 a, float f) => new Vector3(a.x * f, a.y * f, a.z * f);
 		public static Vector3 operator /(Vector3 a, float f) => new Vector3(a.x / f, a.y / f, a.z / f);
 		public float magnitude => MathF.Sqrt(x * x + y * y + z * z);
-		public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
+		public override string ToString() => $"({x:0.###}, {y:0.###}, {z:0.###})";
 	}
 
 	public struct Quaternion
@@ -294,7 +294,8 @@ namespace UnityEngine
 	public static class Application
 	{
 		public static int targetFrameRate;
-		public static string persistentDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
+		// a per-user folder, made when missing
+		public static string persistentDataPath = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData, Environment.SpecialFolderOption.DoNotVerify), "flightscreen")).FullName;
 	}
 
 	public static class Resources
