@@ -348,7 +348,7 @@ namespace UnityEngine.SceneManagement
 				load(pending);
 		}
 		// replaces the live objects by the named scene's; an unknown name gives an empty scene
-		public static bool load(string name)
+		public static void load(string name)
 		{
 			pending = null;
 			GameObject.live.Clear();
@@ -356,7 +356,6 @@ namespace UnityEngine.SceneManagement
 			bool known = scenes.TryGetValue(name, out Action build);
 			Console.WriteLine("loaded scene " + name + (known ? "" : ": no such scene, empty"));
 			build?.Invoke();
-			return known;
 		}
 	}
 }
