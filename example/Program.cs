@@ -106,8 +106,7 @@ public static class Program
 	{
 		int dot = path.LastIndexOf('.');
 		name = path.Substring(dot + 1);
-		object o = value(path.Substring(0, Math.Max(dot, 0)), out type);
-		return o;
+		return value(path.Substring(0, Math.Max(dot, 0)), out type);
 	}
 
 	static object value(string path) => value(path, out _);
