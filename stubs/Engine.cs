@@ -173,7 +173,6 @@ namespace UnityEngine
 
 	public class Rigidbody : Component
 	{
-		public static List<Rigidbody> all => GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<Rigidbody>()).ToList();
 		public float mass = 1, drag, maxAngularVelocity = 7;
 		public bool useGravity = true;
 		public Vector3 velocity, angularVelocity;
@@ -306,7 +305,8 @@ namespace UnityEngine
 	// runs frames as the engine does: Start once, FixedUpdate, the physics step, Update, OnGUI
 	public static class Engine
 	{
-		static IEnumerable<MonoBehaviour> behaviours() => GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(m => m.enabled).ToList();
+		static List<T> active<T>() => GameObject.live.Where(g => g.activeInHierarchy).SelectMany(g => g.components.OfType<T>()).ToList();
+		static IEnumerable<MonoBehaviour> behaviours() => active<MonoBehaviour>().Where(m => m.enabled).ToList();
 		public static void frame()
 		{
 			Time.frameCount++;
@@ -317,7 +317,7 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour m in behaviours())
 				m.message("FixedUpdate");
-			foreach (Rigidbody r in Rigidbody.all)
+			foreach (Rigidbody r in active<Rigidbody>())
 				r.step(Time.deltaTime);
 			foreach (string s in new[] { "Update", "OnGUI" })
 				foreach (MonoBehaviour m in behaviours())

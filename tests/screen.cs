@@ -16,7 +16,7 @@ static class screen
 
 	public static string dir;
 
-	public static void load(int mblock = 0, bool keepdir = false)
+	public static void load(bool keepdir = false)
 	{
 		if (!keepdir)
 		{
@@ -25,7 +25,7 @@ static class screen
 			Directory.SetCurrentDirectory(dir);
 			setenv("TMPDIR", dir, 1);
 		}
-		StaticClass.mblock = mblock;
+		StaticClass.mblock = 0;
 		scene.register();
 		SceneManager.load(scene.flight);
 		frames(1);
