@@ -197,7 +197,8 @@ public class main : MonoBehaviour
 				{
 					byte[] a = new byte[1];
 					// Only one opcode byte is consumed per frame; each case reads its own payload
-					// only if enough bytes are already waiting, otherwise the payload stays in the
+					// only if enough bytes are already waiting (a program reply: its count; its blocks
+					// are then waited for), otherwise the payload stays in the
 					// pipe and is later read as an opcode.
 					readpipeclient(1, 1, a);
 					switch (a[0])
@@ -247,20 +248,16 @@ public class main : MonoBehaviour
 											if (d > 0)
 											{
 												byte[] e = new byte[d];
-												l = leninpipeclient();
-												if (l >= d)
+												if (readpipeclient((uint)d, (uint)d, e) >= 0)
 												{
-													if (readpipeclient((uint)d, (uint)d, e) >= 0)
-													{
-														int cat = BitConverter.ToInt32(e, 0);
-														int after = BitConverter.ToInt32(e, 4);
-														int before = BitConverter.ToInt32(e, 8);
-														int dontdraw = BitConverter.ToInt32(e, 12);
-														ids.Add(cat);
-														afters.Add(after);
-														befores.Add(before);
-														dontdraws.Add(dontdraw);
-													}
+													int cat = BitConverter.ToInt32(e, 0);
+													int after = BitConverter.ToInt32(e, 4);
+													int before = BitConverter.ToInt32(e, 8);
+													int dontdraw = BitConverter.ToInt32(e, 12);
+													ids.Add(cat);
+													afters.Add(after);
+													befores.Add(before);
+													dontdraws.Add(dontdraw);
 												}
 											}
 										}

@@ -105,6 +105,11 @@ public class blockmode
 		Assert.Equal([2, 5], m.afters);
 		Assert.Equal([3, 6], m.befores);
 		Assert.Equal([0, 1], m.dontdraws);
+		// a block that comes after its size is waited for
+		editor.Send([0x81, .. i(1, 20)]);
+		System.Threading.Tasks.Task.Delay(200).ContinueWith(_ => editor.Send(i(7, 8, 9, 0)));
+		frames(1);
+		Assert.Equal([7], m.ids);
 	}
 
 	[Fact]
