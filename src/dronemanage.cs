@@ -184,9 +184,9 @@ public class dronemanage : MonoBehaviour
         PosX = relativePos.x;
         speedx=(PosX-lastx)/Time.deltaTime;
         lastx=PosX;
+        PosZ = relativePos.z;
         speedz=(PosZ-lastz)/Time.deltaTime;
         lastz=PosZ;
-        PosZ = relativePos.z;
         orientation = transform.rotation.eulerAngles.y;
         // Keeps the heading within 180 of the target so yaw takes the short way: a target of 350
         // with a reading of 10 becomes 370, a difference of 20.
