@@ -161,8 +161,7 @@ public class main : MonoBehaviour
 			// machine byte order.
 			byte[] a = new byte[5];
 			a[0] = 0x60;
-			byte[] b = new byte[4];
-			b = BitConverter.GetBytes(height);
+			byte[] b = BitConverter.GetBytes(height);
 			b.CopyTo(a, 1);
 			if (writepipeclient(5, a) >= 0)
 				lastvalheight = height;
@@ -502,8 +501,7 @@ public class main : MonoBehaviour
 		try
 		{
 			FileStream a = File.Create(Application.persistentDataPath + "/setup.cnf");
-			byte[] b = new byte[4];
-			b = BitConverter.GetBytes(StaticClass.language);
+			byte[] b = BitConverter.GetBytes(StaticClass.language);
 			a.Write(b, 0, 4);
 			b = BitConverter.GetBytes(StaticClass.testsopen);
 			a.Write(b, 0, 4);
