@@ -177,9 +177,7 @@ public class dronemanage : MonoBehaviour
         
         flyx = p.x;
         flyz = p.z; 
-        Vector3 relativePos; 
-        Vector3 rpos = transform.position;
-        relativePos = transform.InverseTransformDirection(rpos);
+        Vector3 relativePos = transform.InverseTransformDirection(transform.position);
         altitude = relativePos.y - 0.05f;
         PosX = relativePos.x;
         speedx=(PosX-lastx)/Time.deltaTime;
@@ -321,7 +319,7 @@ public class dronemanage : MonoBehaviour
         // The cap applies per axis, so a horizontal diagonal can still reach about 11.3 m/s.
         if (fall == 0)
 	    {
-            Vector3 v = new Vector3(gameObject.GetComponent<Rigidbody>().velocity.x, gameObject.GetComponent<Rigidbody>().velocity.y, gameObject.GetComponent<Rigidbody>().velocity.z);
+            Vector3 v = gameObject.GetComponent<Rigidbody>().velocity;
             // max speed 8 m/s on each axis
             if (v.x > 8)
                 v.x = 8;
