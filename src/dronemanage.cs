@@ -235,31 +235,31 @@ public class dronemanage : MonoBehaviour
                 cmdz=80;
             if (cmdz<-80)
                 cmdz=-80;
-            Vector3 go2 = new Vector3(cmdx, 0.0f, cmdz);
-            Vector3 finalfx = transform.TransformDirection(go2);
+            Vector3 force = new Vector3(cmdx, 0.0f, cmdz);
+            Vector3 finalfx = transform.TransformDirection(force);
             gameObject.GetComponent<Rigidbody>().AddForce(finalfx);
         
             // The tilt is only visual. The angles creep toward the target by 0.1 degree per step
             // to smooth the lean.
-            float ig = -cmdx/20;
+            float roll = -cmdx/20;
 
-            if (ig>10)
-                ig=10;
-            if (ig<-10)
-                ig=-10;
-            float jg =  cmdz/20;
-            if (jg>10)
-                jg=10;
-            if (jg<-10)
-                jg=-10;
+            if (roll>10)
+                roll=10;
+            if (roll<-10)
+                roll=-10;
+            float pitch =  cmdz/20;
+            if (pitch>10)
+                pitch=10;
+            if (pitch<-10)
+                pitch=-10;
 
-            if (lasta>ig)
+            if (lasta>roll)
                 lasta-=0.1f;
-            if (lasta<ig)
+            if (lasta<roll)
                 lasta+=0.1f;
-            if (lastb>jg)
+            if (lastb>pitch)
                 lastb-=0.1f;
-            if (lastb<jg)
+            if (lastb<pitch)
                 lastb+=0.1f;
 
             subdrone.transform.localEulerAngles = new Vector3(lastb, 0.0f, lasta);
